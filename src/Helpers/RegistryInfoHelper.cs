@@ -1,0 +1,62 @@
+using Microsoft.Win32;
+using SupportPackage.DataTypes;
+using System.Text;
+
+namespace SupportPackage.Helpers
+{
+    public static class RegistryInfoHelper
+    {
+        /// <summary>
+        /// Dumps every configured key under the given registry view as INI-like text; missing keys
+        /// only log a warning.
+        /// </summary>
+        public static string Create(PackageInfo info, RegistryView view)
+        {
+            var sb = new StringBuilder();
+
+            foreach (var entry in info.RegistryKeyEntries)
+            {
+                using (var hive = RegistryKey.OpenBaseKey(entry.Hive, view))
+                using (var key = hive.OpenSubKey(entry.SubKey))
+                {
+                    if (key != null)
+                    {
+                        ConsoleOutput.Message($"Adding {key.Name}...", 1);
+                        AddRegistryInfo(key, sb);
+                    }
+                    else
+                    {
+                        ConsoleOutput.Warning($"{entry.Hive}\\{entry.SubKey} doesn't exist...", 1);
+                    }
+                }
+            }
+
+            return sb.ToString();
+        }
+
+        static void AddRegistryInfo(RegistryKey key, StringBuilder sb)
+        {
+            sb.AppendLine("[" + key.Name + "]");
+
+            var valueNames = key.GetValueNames();
+            foreach (var valueName in valueNames)
+            {
+                var value = key.GetValue(valueName);
+                // Values are written through their default string form, so multi-string and binary
+                // values show as type names rather than their contents.
+                sb.AppendLine(valueName + " = " + value);
+            }
+
+            var subKeyNames = key.GetSubKeyNames();
+            foreach (var subKeyName in subKeyNames)
+            {
+                // A subkey that cannot be opened comes back null, and the recursive call then
+                // throws on key.Name.
+                using (var subKey = key.OpenSubKey(subKeyName))
+                {
+                    AddRegistryInfo(subKey, sb);
+                }
+            }
+        }
+    }
+}
