@@ -73,7 +73,7 @@ namespace SupportPackage
         {
             try
             {
-                var info = PackageInfo.Create(setupFile);
+                var info = DataTypes.PackageInfo.Create(setupFile);
                 // A non-empty output path replaces the ZipFile named in the setup file;
                 // environment variables are then expanded in whichever one is used.
                 if (!string.IsNullOrEmpty(outputFile))
@@ -126,7 +126,7 @@ namespace SupportPackage
         /// Entries are added in a fixed order: system info, 32-bit registry, 64-bit registry,
         /// files, directories. Nothing is compressed until Save is called.
         /// </summary>
-        private static void AddData(ZipFile zip, PackageInfo info)
+        private static void AddData(ZipFile zip, DataTypes.PackageInfo info)
         {
             //
             // System Info

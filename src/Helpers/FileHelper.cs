@@ -1,5 +1,4 @@
 using Ionic.Zip;
-using SupportPackage.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +6,8 @@ using System.Linq;
 
 namespace SupportPackage.Helpers
 {
+    using SupportPackage.DataTypes;
+
     public static class FileHelper
     {
         public static void AddFiles(ZipFile zip, PackageInfo info)

@@ -1,9 +1,10 @@
 using Microsoft.Win32;
-using SupportPackage.DataTypes;
 using System.Text;
 
 namespace SupportPackage.Helpers
 {
+    using SupportPackage.DataTypes;
+
     public static class RegistryInfoHelper
     {
         /// <summary>
