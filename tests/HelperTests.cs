@@ -39,7 +39,7 @@ namespace SupportPackageTests
         [Fact]
         public void RegistryDumpsKeyAndSubkeyAndSkipsAMissingKey()
         {
-            var subKey = @"Software\SupportPackageTests\" + Guid.NewGuid().ToString("N");
+            var subKey = @"Software\SupportPackageTests-" + Guid.NewGuid().ToString("N");
             using (var key = Registry.CurrentUser.CreateSubKey(subKey))
             using (var child = key.CreateSubKey("Child"))
             {

@@ -46,7 +46,7 @@ namespace SupportPackageTests
         [Fact]
         public void PackageHoldsSystemInfoRegistryFilesAndFolders()
         {
-            var subKey = @"Software\SupportPackageTests\" + Guid.NewGuid().ToString("N");
+            var subKey = @"Software\SupportPackageTests-" + Guid.NewGuid().ToString("N");
             using (var key = Registry.CurrentUser.CreateSubKey(subKey))
             {
                 key.SetValue("Version", "1.2");
