@@ -46,6 +46,10 @@ namespace SupportPackageTests
                 key.SetValue("Name", "value");
                 child.SetValue("Count", 42);
             }
+            // Listed by GetSubKeyNames, but Mono's registry opens only lower-case names, so
+            // OpenSubKey gives null as for a subkey that vanished or cannot be read.
+            var unreadable = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
+                ".mono", "registry", "CurrentUser", subKey.ToLowerInvariant().Replace('\\', '/'), "Unreadable"));
             var info = new PackageInfo();
             info.RegistryKeyEntries.Add(new RegistryKeyEntry { Hive = RegistryHive.CurrentUser, SubKey = subKey });
 
@@ -56,6 +60,7 @@ namespace SupportPackageTests
             }
             finally
             {
+                unreadable.Delete();
                 Registry.CurrentUser.DeleteSubKeyTree(subKey);
             }
 

@@ -1,4 +1,5 @@
 using Microsoft.Win32;
+using System.Security;
 using System.Text;
 
 namespace SupportPackage.Helpers
@@ -51,11 +52,25 @@ namespace SupportPackage.Helpers
             var subKeyNames = key.GetSubKeyNames();
             foreach (var subKeyName in subKeyNames)
             {
-                // A subkey that cannot be opened comes back null, and the recursive call then
-                // throws on key.Name.
-                using (var subKey = key.OpenSubKey(subKeyName))
+                // A subkey that vanished or cannot be opened only logs a warning, like a missing
+                // configured key.
+                try
                 {
-                    AddRegistryInfo(subKey, sb);
+                    using (var subKey = key.OpenSubKey(subKeyName))
+                    {
+                        if (subKey != null)
+                        {
+                            AddRegistryInfo(subKey, sb);
+                        }
+                        else
+                        {
+                            ConsoleOutput.Warning($"{key.Name}\\{subKeyName} doesn't exist...", 1);
+                        }
+                    }
+                }
+                catch (SecurityException ex)
+                {
+                    ConsoleOutput.Warning($"{key.Name}\\{subKeyName}: {ex.Message}", 1);
                 }
             }
         }
