@@ -23,12 +23,14 @@ namespace SupportPackage
         public static bool Run(CommandLineArguments arguments)
         {
             bool result = true;
+            // AddAllData sets this to the archive it writes, so the message shows that path.
+            string zipFile = arguments.OutputFile;
 
             Thread t = new Thread(() =>
             {
                 // The worker writes result and Join then makes the value visible here; if
                 // AddAllData returns false, the initial true is overwritten.
-                result = AddAllData(arguments.SetupFile, arguments.OutputFile);
+                result = AddAllData(arguments.SetupFile, ref zipFile);
             });
 
             t.Start();
@@ -44,7 +46,7 @@ namespace SupportPackage
                     {
                         MessageBox.Show(
                             msgBoxParent,
-                            $"Exporting Service Package succeeded.\n\nService Package can be found here:\n{arguments.OutputFile.Replace(@"\\", @"\")}",
+                            $"Exporting Service Package succeeded.\n\nService Package can be found here:\n{zipFile?.Replace(@"\\", @"\")}",
                             "Success",
                             MessageBoxButtons.OK);
                     }
@@ -55,7 +57,7 @@ namespace SupportPackage
                     {
                         MessageBox.Show(
                             msgBoxParent,
-                            $"Exporting Service Package failed{arguments.OutputFile.Replace(@"\\", @"\")}",
+                            $"Exporting Service Package failed{zipFile?.Replace(@"\\", @"\")}",
                             "Error",
                             MessageBoxButtons.OK);
                     }
@@ -67,9 +69,9 @@ namespace SupportPackage
 
         /// <summary>
         /// Returns false rather than throwing; any failure while reading setup, deleting or saving
-        /// is logged as an error.
+        /// is logged as an error. Once the archive's path is known, outputFile is set to it.
         /// </summary>
-        public static bool AddAllData(string setupFile, string outputFile)
+        public static bool AddAllData(string setupFile, ref string outputFile)
         {
             try
             {
@@ -83,6 +85,7 @@ namespace SupportPackage
                 }
                 // Sanitize zip file
                 info.ZipFile = Environment.ExpandEnvironmentVariables(info.ZipFile);
+                outputFile = info.ZipFile;
 
                 // Delete if file exists
                 if (File.Exists(info.ZipFile))
