@@ -24,6 +24,7 @@ namespace SupportPackage
                 // This line is written again because Error has already logged it with an "ERROR:"
                 // prefix.
                 tw.WriteLine("Invalid number of arguments.");
+                Environment.ExitCode = -1;
                 tw.Close();
                 return;
             }
@@ -32,6 +33,7 @@ namespace SupportPackage
             {
                 ConsoleOutput.Error("Setup file doesn't exist.");
                 tw.WriteLine("Setup file doesn't exist.");
+                Environment.ExitCode = -1;
                 tw.Close();
                 return;
             }
@@ -41,8 +43,7 @@ namespace SupportPackage
             if (!MakePackage.Run(cmdArguments))
             {
                 tw.WriteLine("MakePackage error");
-                // A failed export exits with -1; the argument checks above return without setting
-                // a code, which leaves it at 0.
+                // A failed export exits with -1, as the argument checks above do.
                 Environment.ExitCode = -1;
             }
             else
