@@ -1,6 +1,5 @@
 using Ionic.Zip;
 using Microsoft.Win32;
-using Microsoft.VisualBasic.Devices;
 using System;
 using System.IO;
 using System.Threading;

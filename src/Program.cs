@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SupportPackage.Helpers;
-using SupportPackage.DataTypes;
 
 namespace SupportPackage
 {
