@@ -51,13 +51,13 @@ namespace SupportPackage.Helpers
         /// </summary>
         private static void AppendHeader(StringBuilder sb, string header)
         {
-            int maxLines = 80;
+            int lineWidth = 80;
             // The 2 accounts for the spaces around the title. For a 19-character title, length is
             // 59, which gives 29 dashes on the left and 30 on the right, so the line totals 80.
-            int length = (maxLines - header.Length - 2);
+            int length = lineWidth - header.Length - 2;
 
             var lines = new StringBuilder();
-            for (int i = 0; i < maxLines; i++)
+            for (int i = 0; i < lineWidth; i++)
             {
                 lines.Append('-');
             }
@@ -77,7 +77,7 @@ namespace SupportPackage.Helpers
             }
             lines.AppendLine();
 
-            for (int i = 0; i < maxLines; i++)
+            for (int i = 0; i < lineWidth; i++)
             {
                 lines.Append('-');
             }
