@@ -58,7 +58,7 @@ namespace SupportPackage.Helpers
                 return;
             }
 
-            char firstChar = argument.First<char>();
+            char firstChar = argument.First();
             switch (firstChar)
             {
                 case '-':
