@@ -56,7 +56,7 @@ namespace SupportPackage
                     {
                         MessageBox.Show(
                             msgBoxParent,
-                            $"Exporting Service Package failed{zipFile?.Replace(@"\\", @"\")}",
+                            $"Exporting Service Package failed.\n\n{zipFile?.Replace(@"\\", @"\")}",
                             "Error",
                             MessageBoxButtons.OK);
                     }
