@@ -98,15 +98,25 @@ namespace SupportPackageTests
             var info = new PackageInfo();
             info.DirectoryEntries.Add(new DirectoryEntry { InputDirectory = Path.Combine(Folder, "in"), OutputDirectory = "Out" });
             info.DirectoryEntries.Add(new DirectoryEntry { InputDirectory = Path.Combine(Folder, "missing"), OutputDirectory = "Gone" });
+            info.DirectoryEntries.Add(new DirectoryEntry { InputDirectory = Path.Combine("in", "sub"), OutputDirectory = "Relative" });
             info.Filters.Add(new FilterEntry { OmitFile = "log" });
             info.Filters.Add(new FilterEntry { OmitDirectory = Path.Combine(Folder, "in", "sub", "skip") });
 
+            var currentDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Folder;
             using (var zip = new ZipFile())
             {
-                FileHelper.AddDirectories(zip, info);
+                try
+                {
+                    FileHelper.AddDirectories(zip, info);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = currentDirectory;
+                }
 
                 Assert.Equal(
-                    new[] { "Out/SKIP/shown.txt", "Out/keep.txt", "Out/sub/deep.txt" },
+                    new[] { "Out/SKIP/shown.txt", "Out/keep.txt", "Out/sub/deep.txt", "Relative/deep.txt" },
                     zip.EntryFileNames.OrderBy(n => n, StringComparer.Ordinal));
             }
         }

@@ -51,7 +51,9 @@ namespace SupportPackage.Helpers
                         continue;
                     }
 
-                    AddDirectories(zip, entry.SanitizedInputDirectory, entry.OutputDirectory, info.Filters);
+                    // A full path, as FileInfo.FullName is, so a relative InputDirectory cuts the
+                    // right prefix off each file's path.
+                    AddDirectories(zip, Path.GetFullPath(entry.SanitizedInputDirectory), entry.OutputDirectory, info.Filters);
                 }
                 catch (Exception ex)
                 {
